@@ -1,0 +1,7 @@
+namespace VALRELIO.Portal.Web
+{
+    public partial class Default
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlHead Head1;
+    }
+}
