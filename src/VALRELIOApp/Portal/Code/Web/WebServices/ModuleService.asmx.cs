@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Web.Services;
+using System.Web.Services.Protocols;
 using System.Web.Script.Serialization;
 using System.Web.Script.Services;
 using VALRELIO.Portal.Biz.Service;

@@ -4,7 +4,6 @@ using System.Text;
 using System.Xml;
 using VALRELIO.Runtime.Common;
 using Ext.Net;
-using Ext.Net.Utilities;
 using System.IO;
 
 namespace VALRELIO.Portal.Web.Manage.PortalpageManage
