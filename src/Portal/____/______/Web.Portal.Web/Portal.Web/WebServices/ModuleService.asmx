@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="VALRELIO.Portal.Web.WebServices.ModuleService" %>
