@@ -72,7 +72,7 @@ namespace VALRELIO.Portal.Web.Manage.PortalpageManage
                             Directory.CreateDirectory(savePath);
                         }
                         string filet = this.CreateFileName();
-                        savePath = savePath + "\\" + filet;
+                        savePath = savePath + "/" + filet;
 
                         string writepath = filePath + "/" + filet;
                          

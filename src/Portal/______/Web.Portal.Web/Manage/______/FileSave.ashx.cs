@@ -98,11 +98,11 @@ namespace VALRELIO.Portal.Web.WebUI.Manage.FileManage
                          }
 
                         string file1 = Path.GetFileName(fileName);
-                        savePath = savePath + "\\" + file1;
+                        savePath = savePath + "/" + file1;
 
                         if (!string.IsNullOrEmpty(thumbfilePath))
                         {
-                            thumbfilePath = thumbfilePath + "\\" + file1;
+                            thumbfilePath = thumbfilePath + "/" + file1;
                         }
                         
                         

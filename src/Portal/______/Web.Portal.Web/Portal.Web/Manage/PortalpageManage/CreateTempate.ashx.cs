@@ -114,7 +114,7 @@ namespace VALRELIO.Portal.Web.Manage.PortalpageManage
                    datanodes[0].InnerXml =sbValue.ToString();
 
                     string newFileName = CreateFileName();
-                    string pathName = context.Server.MapPath(".") + "\\template\\"+newFileName;
+                    string pathName = context.Server.MapPath(".") + "/template/"+newFileName;
                    string writeName = "template/" + newFileName;
                     saveXml(pathName, doc);
                     WriteOutputInfo(context, "true", writeName);
