@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="VALRELIO.Portal.Web.Widgets.HTMLWidget.HTMLWidget" %>
