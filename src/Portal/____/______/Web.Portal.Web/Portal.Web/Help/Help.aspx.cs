@@ -53,7 +53,7 @@ namespace VALRELIO.Portal.Web.Help
                 if (node.Attributes["Code"].Value != "VALRELIO6")
                 {
                     //有部署系统显示
-                    if (System.IO.Directory.Exists(strHelpDIR + "\\Help\\" + node.Attributes["Code"].Value))
+                    if (System.IO.Directory.Exists(strHelpDIR + "/Help/" + node.Attributes["Code"].Value))
                     {
                         if (flag == 0)
                         {
