@@ -29,9 +29,14 @@ namespace VALRELIO.Runtime.Biz.Service
     {
         public static T GetService<T>()
         {
-            Type implementation = AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes)
+            return (T)Activator.CreateInstance(Implementation<T>.Type);
+        }
+
+        /// <summary>the class that implements T, found once</summary>
+        private static class Implementation<T>
+        {
+            public static readonly Type Type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes)
                 .First(t => typeof(T).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract);
-            return (T)Activator.CreateInstance(implementation);
         }
 
         private static IEnumerable<Type> LoadableTypes(Assembly assembly)
