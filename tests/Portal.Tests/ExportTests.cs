@@ -28,6 +28,7 @@ namespace Portal.Tests
             Assert.Contains("SET @Banner_NAME ='默认Banner';", first);
             Assert.Contains("SET @Menu_NAME = '主菜单';", first);
             Assert.Contains("SET @MenuItem_NAME ='协同工作';", first);
+            Assert.Contains("SET @MenuItem_FULL_CODE =concat('0001','$',@STR_MENU,'0002');", first);
             Assert.Contains("SET @MenuItem_NAME ='用户''s设置';", first);
             Assert.Contains("SET @Frame_NAME ='默认主页';", first);
             Assert.DoesNotContain("项目管理", first);

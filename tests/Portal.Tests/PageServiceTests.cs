@@ -47,6 +47,8 @@ namespace Portal.Tests
             Assert.StartsWith("{'success':'true','info':'{\"ModuleId\":", Request("svrtype=0&code=PM_RA&serviceurl=" + Service));
             Assert.Contains("\"ModuleName\":\"页面PM_RA\"", Request("svrtype=0&code=PM_RA&serviceurl=" + Service));
             Assert.Matches("^\\{'success':'true','info':'\\{\"Pages\":\\[.*\"ModuleCode\":\"PM_TASK\".*\"ModuleCode\":\"PM_RA\".*\\}'\\}$", Request("svrtype=1&code=PM&serviceurl=" + Service));
+            DoAction("1", "PM_O'K");
+            Assert.Contains("\"ModuleName\":\"页面PM_O\\'K\"", Request("svrtype=0&code=PM_O'K&serviceurl=" + Service));
         }
 
         [Fact]

@@ -120,6 +120,8 @@ namespace Portal.Tests
         public void CreateTemplateErrors()
         {
             Assert.Equal("{'success':'false','info':'模板文件template/none.xml不存在或者路径不正确！'}", CreateTemplate(Fields, "template/none.xml"));
+            Assert.Equal("{'success':'false','info':'模板文件../../Web.config不存在或者路径不正确！'}", CreateTemplate(Fields, "../../Web.config"));
+            Assert.StartsWith("{'success':'false','info':'获取设计器字段数据错误\\'a\\' ", CreateTemplate("[{\"name\":\"a:b\"}]", null));
             Assert.Equal("{'success':'false','info':'字段信息不能为空！'}", CreateTemplate("[]", null));
         }
     }

@@ -11,7 +11,7 @@ namespace VALRELIO.Portal.Web
         
         private void WriteOutputInfo(HttpContext context, string isSucess, string info)
         {
-            string strJson = "{'success':'" + isSucess + "','info':'" + info + "'}";
+            string strJson = "{'success':'" + isSucess + "','info':'" + info.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n") + "'}";
             context.Response.Write(strJson);
         }
 

@@ -376,7 +376,7 @@ namespace VALRELIO.Portal.Web.Test
                 }
                 else
                 {
-                    searchExp = @".";
+                    searchExp = @"\.";
                     regex = new Regex(searchExp);
                     matches = regex.Matches(replaceStr);
                     if (matches.Count > 0)

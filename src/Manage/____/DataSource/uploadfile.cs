@@ -89,7 +89,7 @@ namespace VALRELIO.Portal.Web.Manage.PortalpageManage
                     }
                     catch (Exception ex)
                     {
-                        jsonresult = string.Format("{{'success':'false','data':'{0}'}}", ex.Message);
+                        jsonresult = string.Format("{{'success':'false','data':'{0}'}}", ex.Message.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n"));
                         context.Response.Write(jsonresult);
                         return;
                     }

@@ -124,7 +124,7 @@ namespace VALRELIO.Portal.Web.WebUI.Manage.FileManage
                     }
                     catch (Exception ex)
                     {
-                        jsonresult = string.Format("{{'success':'false','data':'{0}'}}", ex.Message);
+                        jsonresult = string.Format("{{'success':'false','data':'{0}'}}", ex.Message.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n"));
 
                     }
                 }

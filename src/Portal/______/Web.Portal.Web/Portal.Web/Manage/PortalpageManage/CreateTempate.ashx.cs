@@ -15,7 +15,7 @@ namespace VALRELIO.Portal.Web.Manage.PortalpageManage
     {
         private void WriteOutputInfo(HttpContext context, string isSucess, string info)
         {
-            string strJson = "{'success':'" + isSucess + "','info':'" + info + "'}";
+            string strJson = "{'success':'" + isSucess + "','info':'" + info.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n") + "'}";
             context.Response.Write(strJson);
         }
 
@@ -66,8 +66,8 @@ namespace VALRELIO.Portal.Web.Manage.PortalpageManage
                     //打开模板xml文件
 
                     XmlDocument doc = new XmlDocument();
-                    string fileName = context.Server.MapPath(".")+"/"+oTurl;
-                    if (!File.Exists(fileName)) {
+                    string fileName = Path.GetFullPath(context.Server.MapPath(".")+"/"+oTurl);
+                    if (!File.Exists(fileName) || !fileName.StartsWith(Path.GetFullPath(context.Server.MapPath("template")) + Path.DirectorySeparatorChar)) {
                         WriteOutputInfo(context, "false", "模板文件"+oTurl + "不存在或者路径不正确！");
                         return;
                     }
