@@ -4,7 +4,7 @@
 # Stays in the foreground until it is stopped (Ctrl-C or TERM), then stops both.
 set -eu
 here=$(cd "$(dirname "$0")" && pwd)
-root="$here/src/Portal/____/______/Web.Portal.Web/Portal.Web"
+root="$here/src/Portal/Web.Portal.Web/Portal.Web"
 port=${PORT:-8080}
 fcgi=$((port + 1))
 run=$(mktemp -d)

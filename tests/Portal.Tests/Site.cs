@@ -13,7 +13,7 @@ namespace Portal.Tests
         public const int Port = 18080;
         public static readonly string Url = "http://127.0.0.1:" + Port;
         public static readonly string Repo = FindRepo();
-        public static readonly string WebRoot = Path.Combine(Repo, "src/Portal/____/______/Web.Portal.Web/Portal.Web");
+        public static readonly string WebRoot = Path.Combine(Repo, "src/Portal/Web.Portal.Web/Portal.Web");
         public static readonly HttpClient Http = new HttpClient { BaseAddress = new Uri(Url), Timeout = TimeSpan.FromSeconds(60) };
         private readonly Process process;
 
