@@ -35,16 +35,16 @@ namespace VALRELIO.Portal.Web.Test
             FrameUIController frameCtr = new FrameUIController();
             BannerUIController bannerCtr = new BannerUIController();
             MenuUIController menuCtr = new MenuUIController();
-            FrameInfoDTO frameDTO = (FrameInfoDTO)frameCtr.Load(frameID);
+            FrameInfoDTO frameDTO = frameCtr.Load(frameID);
             if (frameDTO != null && frameDTO.ID > 0)
             {
                 if (frameDTO.BannerID > 0)
                 {
-                    bannerDTO = (BannerInfoDTO)bannerCtr.Load(frameDTO.BannerID);
+                    bannerDTO = bannerCtr.Load(frameDTO.BannerID);
                 }
                 if (frameDTO.MenuID > 0)
                 {
-                    menuDTO = (MenuDTO)menuCtr.Load(frameDTO.MenuID);
+                    menuDTO = menuCtr.Load(frameDTO.MenuID);
                 }
             }
             List<string> installList = new List<string>();
@@ -295,7 +295,7 @@ namespace VALRELIO.Portal.Web.Test
                 return strBuilder;
             }
             int step = 0;
-            foreach (MenuItemDTO menuItemDTO in (List<MenuItemDTO>)dto.ChildItem)
+            foreach (MenuItemDTO menuItemDTO in dto.ChildItem)
             {
                 if (menuItemDTO.PID == "0") {
                     if (installList != null && !installList.Contains(menuItemDTO.Name))
@@ -336,7 +336,7 @@ namespace VALRELIO.Portal.Web.Test
                 strBuilder.Append("@MenuItem_IS_FASTMENU,@MenuItem_ISCATEGORY,@MenuItem_FASTMENU_ORDER,@MenuItem_MODULE,@Frame_MENU);" + System.Environment.NewLine);
             }
 
-            foreach (MenuItemDTO menuItemDTO in (List<MenuItemDTO>)dto.ChildItem)
+            foreach (MenuItemDTO menuItemDTO in dto.ChildItem)
             {
                 if (menuItemDTO.PID == "0")
                 {
@@ -346,7 +346,7 @@ namespace VALRELIO.Portal.Web.Test
                     }
                 }
 
-                if (((List<MenuItemDTO>)menuItemDTO.ChildItem).Count > 0)
+                if (menuItemDTO.ChildItem.Count > 0)
                 {
                     strBuilder.Append(buildMenuItem(menuItemDTO, installList).ToString());
                 }
@@ -422,7 +422,7 @@ namespace VALRELIO.Portal.Web.Test
             bool result = false;
             if (!String.IsNullOrEmpty(nodeID))
             {
-                foreach (MenuItemDTO child in (List<MenuItemDTO>)sourceDTO.ChildItem)
+                foreach (MenuItemDTO child in sourceDTO.ChildItem)
                 {
                     if (child.PID != "0" || installList == null || installList.Contains(child.Name))
                     {
@@ -434,7 +434,7 @@ namespace VALRELIO.Portal.Web.Test
                     }
                 }
 
-                foreach (MenuItemDTO child in (List<MenuItemDTO>)sourceDTO.ChildItem)
+                foreach (MenuItemDTO child in sourceDTO.ChildItem)
                 {
                     if (child.PID != "0" || installList == null || installList.Contains(child.Name))
                     {

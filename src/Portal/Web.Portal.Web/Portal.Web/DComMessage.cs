@@ -38,9 +38,6 @@ namespace VALRELIO.Portal.Web
                 return;
             }  
 
-            StringBuilder sbItem = new StringBuilder();
-            StringBuilder sbResult = new StringBuilder();
-
             string strResult = string.Empty;
             try
             {

@@ -28,7 +28,7 @@ namespace VALRELIO.Portal.Web
         /// <returns>图片列表</returns>
         public System.Collections.Generic.IList<Banner> GetList()
         {
-            return service.GetEntityList((Criteria)null);
+            return service.GetEntityList(null);
         }
     }
     /// <summary>

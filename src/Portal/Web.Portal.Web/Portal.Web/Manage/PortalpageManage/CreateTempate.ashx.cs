@@ -52,7 +52,6 @@ namespace VALRELIO.Portal.Web.Manage.PortalpageManage
             System.Text.StringBuilder sbItem = new System.Text.StringBuilder();
             System.Text.StringBuilder sbValue = new System.Text.StringBuilder();
 
-            string strResult = string.Empty;
             try
             {
                 object dataObj = Ext.Net.JSON.Deserialize(context.Request["data"], typeof(VALRELIO.Portal.Biz.DTO.Field[]));
@@ -65,13 +64,12 @@ namespace VALRELIO.Portal.Web.Manage.PortalpageManage
                 {
                     //打开模板xml文件
 
-                    XmlDocument doc = new XmlDocument();
                     string fileName = Path.GetFullPath(context.Server.MapPath(".")+"/"+oTurl);
                     if (!File.Exists(fileName) || !fileName.StartsWith(Path.GetFullPath(context.Server.MapPath("template")) + Path.DirectorySeparatorChar)) {
                         WriteOutputInfo(context, "false", "模板文件"+oTurl + "不存在或者路径不正确！");
                         return;
                     }
-                    doc = loadXml(fileName);
+                    XmlDocument doc = loadXml(fileName);
                     XmlNodeList fieldsNodes = doc.GetElementsByTagName("fields");
                     if (fieldsNodes==null || fieldsNodes.Count !=1) {
                         WriteOutputInfo(context, "false", "模板节点格式不正确fields节点不唯一");

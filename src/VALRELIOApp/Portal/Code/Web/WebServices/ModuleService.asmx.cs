@@ -78,12 +78,9 @@ namespace VALRELIO.Portal.Web.WebServices
                 pd.Pages = new List<Biz.DTO.ModuleMeta>();
                 pd.TotalCount = dataList.Count;
 
-                ModuleMeta tmpModule;
                 foreach (Module m in dataList)
                 {
-                    tmpModule = ConvertModuleMeta(m);
-
-                    pd.Pages.Add(tmpModule);
+                    pd.Pages.Add(ConvertModuleMeta(m));
                 }
             }
 
@@ -144,12 +141,9 @@ namespace VALRELIO.Portal.Web.WebServices
 
             if (dataList != null && dataList.Count > 0)
             {
-                ModuleMeta tmpModule;
                 foreach (Module m in dataList)
                 {
-                    tmpModule = ConvertModuleMeta(m);
-
-                    moduleList.Add(tmpModule);
+                    moduleList.Add(ConvertModuleMeta(m));
                 }
             }
 
@@ -177,10 +171,10 @@ namespace VALRELIO.Portal.Web.WebServices
                 if (dataList != null && dataList.Count > 0)
                 {
 
-                    if (dataList[0].BizFullcode != null && dataList[0].BizFullcode.ToString() != "")
+                    if (dataList[0].BizFullcode != null && dataList[0].BizFullcode != "")
                     {
 
-                        IList<VALRELIO.Services.Common.Entities.ModuleTree> moduletreelist = imodulecategory.GetEntityList(new Criteria().SetFilter(Filter.Equal("FullCode", dataList[0].BizFullcode.ToString())));
+                        IList<VALRELIO.Services.Common.Entities.ModuleTree> moduletreelist = imodulecategory.GetEntityList(new Criteria().SetFilter(Filter.Equal("FullCode", dataList[0].BizFullcode)));
 
                         if (moduletreelist != null && moduletreelist.Count > 0)
                         {

@@ -76,8 +76,7 @@ namespace VALRELIO.Portal.Web.Widgets.CurrentUserWidget
 
         public void ProcessRequest(HttpContext context)
         {
-            Userinfo userinfo = new Userinfo();
-            userinfo = this.GetUserInfo();
+            Userinfo userinfo = this.GetUserInfo();
 
             WidgetDisplayInfo<Userinfo> data = new WidgetDisplayInfo<Userinfo>();
             data.data = new List<Userinfo>();

@@ -61,15 +61,14 @@ namespace VALRELIO.Portal.Web.Widgets.HTMLWidget
                 long widgetId = 0;
                 long instanceId = 0;
 
-                string input = context.Request.QueryString["instance"].ToString();
+                string input = context.Request.QueryString["instance"];
 
                 if (input.IndexOf('_') > -1 && input.Split('_').Length == 3)
                 {
                     widgetId = Convert.ToInt64(input.Split('_')[1]);
                     instanceId = Convert.ToInt64(input.Split('_')[2]);
                         
-                    HTMLInfo HTML = new HTMLInfo();
-                    HTML = this.GetHTML(widgetId,instanceId);
+                    HTMLInfo HTML = this.GetHTML(widgetId,instanceId);
 
                     WidgetDisplayInfo<HTMLInfo> data = new WidgetDisplayInfo<HTMLInfo>();
                     data.data = new List<HTMLInfo>();

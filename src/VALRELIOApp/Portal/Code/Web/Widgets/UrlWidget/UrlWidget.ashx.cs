@@ -76,15 +76,14 @@ namespace VALRELIO.Portal.Web.Widgets.UrlWidget
                 long widgetId = 0;
                 long instanceId = 0;
 
-                string input = context.Request.QueryString["instance"].ToString();
+                string input = context.Request.QueryString["instance"];
 
                 if (input.IndexOf('_') > -1 && input.Split('_').Length == 3)
                 {
                     widgetId = Convert.ToInt64(input.Split('_')[1]);
                     instanceId = Convert.ToInt64(input.Split('_')[2]);
 
-                    UrlInfo Url = new UrlInfo();
-                    Url = this.GetUrlInfo(widgetId,instanceId,queryString);
+                    UrlInfo Url = this.GetUrlInfo(widgetId,instanceId,queryString);
 
                     WidgetDisplayInfo<UrlInfo> data = new WidgetDisplayInfo<UrlInfo>();
                     data.data = new List<UrlInfo>();
