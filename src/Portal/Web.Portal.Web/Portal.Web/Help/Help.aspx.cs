@@ -44,11 +44,11 @@ namespace VALRELIO.Portal.Web.Help
             XmlDocument xmldoc = new XmlDocument();
             //加载
             xmldoc.Load(strKeyConfigfile);
-            XmlElement rotRoot = xmldoc.DocumentElement;
+            XmlElement root = xmldoc.DocumentElement;
             string strResult = "<ul class='sys_list' id='sys_list' style='display:none'>";
             int flag = 0;
             sText.InnerHtml = "未部署产品";
-            foreach (XmlNode node in rotRoot.ChildNodes)
+            foreach (XmlNode node in root.ChildNodes)
             {
                 if (node.Attributes["Code"].Value != "VALRELIO6")
                 {

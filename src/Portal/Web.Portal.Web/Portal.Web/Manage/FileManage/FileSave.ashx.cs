@@ -97,12 +97,12 @@ namespace VALRELIO.Portal.Web.WebUI.Manage.FileManage
                              }
                          }
 
-                        string file1 = Path.GetFileName(fileName);
-                        savePath = savePath + "/" + file1;
+                        string saveFileName = Path.GetFileName(fileName);
+                        savePath = savePath + "/" + saveFileName;
 
                         if (!string.IsNullOrEmpty(thumbfilePath))
                         {
-                            thumbfilePath = thumbfilePath + "/" + file1;
+                            thumbfilePath = thumbfilePath + "/" + saveFileName;
                         }
                         
                         

@@ -71,10 +71,10 @@ namespace VALRELIO.Portal.Web.Manage.PortalpageManage
                         {
                             Directory.CreateDirectory(savePath);
                         }
-                        string filet = this.CreateFileName();
-                        savePath = savePath + "/" + filet;
+                        string newFileName = this.CreateFileName();
+                        savePath = savePath + "/" + newFileName;
 
-                        string writepath = filePath + "/" + filet;
+                        string writepath = filePath + "/" + newFileName;
                          
                         if (File.Exists(savePath))
                         {

@@ -20,11 +20,11 @@ namespace VALRELIO.Portal.Web.Widgets.CurrentUserWidget
 
             context.Response.ContentType = "image/jpeg";
 
-            object intUserId = context.Request.QueryString["userid"]; 
+            object userId = context.Request.QueryString["userid"]; 
 
-            if (intUserId != null && intUserId.ToString() != "")
+            if (userId != null && userId.ToString() != "")
             {
-                byte[] b = this.getUserPhoto(Convert.ToInt64(intUserId));
+                byte[] b = this.getUserPhoto(Convert.ToInt64(userId));
                 if (b != null)
                 {
                     context.Response.BinaryWrite(b);
@@ -34,11 +34,11 @@ namespace VALRELIO.Portal.Web.Widgets.CurrentUserWidget
 
                 try
                 {
-                    string msg = context.Server.MapPath("/Common/images/org/user_default.jpg");
+                    string defaultPhoto = context.Server.MapPath("/Common/images/org/user_default.jpg");
 
-                    if (msg != "")
+                    if (defaultPhoto != "")
                     {
-                        context.Response.WriteFile(msg);
+                        context.Response.WriteFile(defaultPhoto);
                         context.Response.Flush();
                     }
                 }
