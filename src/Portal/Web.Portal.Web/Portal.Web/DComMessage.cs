@@ -1,6 +1,5 @@
 using System;
 using System.Web;
-using System.Text;
 
 namespace VALRELIO.Portal.Web
 {

@@ -4,7 +4,6 @@ using System.Web.UI;
 using VALRELIO.Services.Lang;
 using VALRELIO.Portal.Services;
 using VALRELIO.Runtime.Biz.Service;
-using VALRELIO.Runtime.Biz.Query;
 using VALRELIO.Portal.Entities;
 
 
